@@ -1,6 +1,5 @@
 using Microsoft.AspNetCore.Http;
-using Dalrazo.Bd.Llamadas;
-using Dalrazo.CasosDeUso.Atributos;
+using Dalrazo.Mvc.Atributos;
 using Dalrazo.CasosDeUso.Excepciones;
 using System;
 using System.Diagnostics;
@@ -28,6 +27,14 @@ public class MiddlewareDeExcepciones
         try
         {
             await siguiente(p_contexto);
+        }
+        catch (NoPermitidoException ex)
+        {
+            await p_contexto.Response.WriteAsync(GeneraRespuesta403(p_contexto, ex));
+        }
+        catch (NoExisteException ex)
+        {
+            await p_contexto.Response.WriteAsync(GeneraRespuesta404(p_contexto, ex));
         }
         catch (DalrazoException ex) when (ex.InnerException is null)
         {

@@ -1,0 +1,8 @@
+namespace Dalrazo.Inyecciones;
+
+/// <summary>
+/// Opciones que configuran la canalización de la aplicación.
+/// </summary>
+public interface IOpcionesDeConfiguracion
+{
+}

@@ -1,0 +1,8 @@
+namespace Dalrazo.Inyecciones;
+
+/// <summary>
+/// Opciones que registran servicios en la inyección de dependencias.
+/// </summary>
+public interface IOpcionesDeInyeccion
+{
+}
