@@ -131,6 +131,7 @@ public class PruebasDeTrabajos
         var v_respuesta = await v_cliente.GetAsync("/prueba.txt");
         Assert.Equal(p_esperado, v_respuesta.StatusCode);
         if (p_usa) Assert.Equal("archivo incrustado de prueba", (await v_respuesta.Content.ReadAsStringAsync()).Trim());
+        Assert.Equal(p_esperado, (await v_cliente.GetAsync("/area.txt")).StatusCode);
     }
 
     private static Task<HttpResponseMessage> Pide(HttpClient p_cliente, string p_ruta, string p_token)

@@ -107,7 +107,7 @@ namespace Dalrazo.Mvc.Configuraciones
                     .Select(e => new { e, root = e.rn.Substring(0, e.rn.LastIndexOf(".wwwroot.") + ".wwwroot.".Length) })
                     .Select(k => new { k, rootSubPath = (!k.e.hasArea) ? k.root : k.root.Substring(0, k.root.IndexOf(".Areas.")) })
                     .Select(m => new { m, subPath = !m.k.e.hasArea ? "" : m.k.root.Substring(m.k.root.IndexOf(".Areas.")).Replace('.', '/') })
-                    .Select(c => (a, c.m.k.e.hasArea ? c.m.rootSubPath.Substring(1, c.m.rootSubPath.Length - 2) : "wwwroot"))
+                    .Select(c => (a, c.m.k.e.hasArea ? c.subPath.Substring(1, c.subPath.Length - 2) : "wwwroot"))
                     .Distinct();
             }
 
