@@ -50,7 +50,12 @@ public static class Anfitrion
         v_middlewares.IncluyeCors(4);
         v_middlewares.IncluyeAutenticacion(5);
         v_middlewares.IncluyeAutorizacion(6);
-        v_middlewares.IncluyeEndpoints(7);
+        v_middlewares.IncluyeEndpoints(7, e =>
+        {
+            e.MapControllers();
+            e.MapControllerRoute("convencional", "STD/{controller}/{action}");
+            e.MapFallback(p_contexto => p_contexto.Response.WriteAsync("fallback"));
+        });
         p_cambios?.Invoke(v_inyeccion, v_configuracion);
 
         var v_constructor = WebApplication.CreateBuilder();
@@ -105,6 +110,16 @@ public class MiddlewareDeCabecera
 
 public class LibreriaDePrueba : IStaticFileLib { }
 
+/// <summary>
+/// Acciones sin atributos de ruta, que alcanza la ruta convencional "STD/{controller}/{action}".
+/// </summary>
+[Controller]
+public class Convencional : ControllerBase
+{
+    public string Uno() => "uno";
+    public string Dos() => "dos";
+}
+
 [ApiController]
 public class ControladorDePrueba : ControllerBase
 {
@@ -112,6 +127,9 @@ public class ControladorDePrueba : ControllerBase
     [HttpGet("CUS/ambas")] public string AmbasAMedida() => "CUS";
     [HttpGet("STD/solo")] public string SoloEstandar() => "STD";
     [HttpGet("directa")] public string Directa() => "directa";
+    [Route("STD/sinverbo")] public string SinVerbo() => "sinverbo";
+    [HttpGet("STD/numero/{valor:int}")] public string NumeroEntero(int valor) => "entero";
+    [HttpGet("STD/numero/{valor}")] public string NumeroTexto(string valor) => "texto";
 
     [HttpGet("elementos")]
     public Color[] Elementos([ElementosLimitados] int cantidad) => Enumerable.Repeat(Color.Verde, cantidad).ToArray();

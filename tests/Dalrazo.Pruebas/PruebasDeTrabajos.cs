@@ -116,6 +116,9 @@ public class PruebasDeTrabajos
     [InlineData("/solo", "STD")]
     [InlineData("/STD/directa", "directa")]
     [InlineData("/CUS/directa", "directa")]
+    [InlineData("/sinverbo", "sinverbo")]
+    [InlineData("/numero/abc", "texto")]
+    [InlineData("/Convencional/Dos", "dos")]
     public async Task LaRutaVaALaVersionAMedidaOEstandar(string p_ruta, string p_esperado)
     {
         var v_cliente = await Anfitrion.CreaCliente();

@@ -1,6 +1,7 @@
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Routing;
 using Microsoft.AspNetCore.Routing.Template;
+using System;
 using System.Linq;
 using System.Threading.Tasks;
 
@@ -10,10 +11,12 @@ public class MiddlewareEstandarOAMedida
 {
     private readonly EndpointDataSource _endpointDataSource;
     private readonly RequestDelegate _next;
+    private readonly ParameterPolicyFactory _parameterPolicyFactory;
 
-    public MiddlewareEstandarOAMedida(RequestDelegate next, EndpointDataSource endpointDataSource)
+    public MiddlewareEstandarOAMedida(RequestDelegate next, EndpointDataSource endpointDataSource, ParameterPolicyFactory parameterPolicyFactory)
     {
         _endpointDataSource = endpointDataSource;
+        _parameterPolicyFactory = parameterPolicyFactory;
         _next = next;
     }
 
@@ -130,8 +133,9 @@ public class MiddlewareEstandarOAMedida
     }
 
     /// <summary>
-    /// Matches the path against every route endpoint by HTTP method and raw pattern, returning the
-    /// lowest Order; with no match both results are null.
+    /// Matches the path against every route endpoint by HTTP method (any, when it has none, save a
+    /// fallback), route pattern, required values and constraints, returning the lowest Order; with
+    /// no match both results are null.
     /// </summary>
     private (Endpoint endpoint, RouteValueDictionary routeValueDictionary) ObtenerEndpoint(string p_path, string p_metodo)
     {
@@ -142,10 +146,16 @@ public class MiddlewareEstandarOAMedida
             {
                 var routeValueDictionary = new RouteValueDictionary();
                 return (e,
-                    // CheckHttpMethod
-                    e.Metadata.Any(m => m is HttpMethodMetadata c && c.HttpMethods.Contains(p_metodo)) &&
+                    // CheckHttpMethod: one without methods takes any, unless it is a fallback
+                    // (Order int.MaxValue), which would take every path given a prefix.
+                    (!e.Metadata.Any(m => m is HttpMethodMetadata) && e.Order != int.MaxValue || e.Metadata.Any(m => m is HttpMethodMetadata c && c.HttpMethods.Contains(p_metodo))) &&
                     // Match
-                    new TemplateMatcher(TemplateParser.Parse(e.RoutePattern.RawText), new RouteValueDictionary()).TryMatch(p_path, routeValueDictionary),
+                    new TemplateMatcher(new RouteTemplate(e.RoutePattern), new RouteValueDictionary(e.RoutePattern.Defaults)).TryMatch(p_path, routeValueDictionary) &&
+                    // CheckRequiredValues
+                    e.RoutePattern.RequiredValues.All(r => string.Equals(Convert.ToString(r.Value), Convert.ToString(routeValueDictionary[r.Key]), StringComparison.OrdinalIgnoreCase)) &&
+                    // CheckConstraints
+                    e.RoutePattern.ParameterPolicies.All(p => p.Value.All(r => _parameterPolicyFactory.Create(e.RoutePattern.GetParameter(p.Key), r) is not IRouteConstraint c ||
+                        c.Match(null, null, p.Key, routeValueDictionary, RouteDirection.IncomingRequest))),
                     routeValueDictionary);
             }).Where(e => e.Item2).Select(e => (e.Item1, e.Item3)).OrderBy(c => c.Item1.Order).FirstOrDefault();
         return ((Endpoint)v_resultado.Item1, v_resultado.Item2);
