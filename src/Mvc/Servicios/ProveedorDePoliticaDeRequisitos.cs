@@ -1,6 +1,8 @@
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.Extensions.Options;
 using Dalrazo.Mvc.Modelos;
+using System;
+using System.Collections.Concurrent;
 using System.Threading.Tasks;
 
 namespace Dalrazo.Mvc.Servicios; 
@@ -8,6 +10,7 @@ namespace Dalrazo.Mvc.Servicios;
 public class ProveedorDePoliticaDeRequisitos : DefaultAuthorizationPolicyProvider
 {
     private readonly AuthorizationOptions opcionesDeAutorizacion;
+    private readonly ConcurrentDictionary<string, AuthorizationPolicy> politicasDeRequisitos = new ConcurrentDictionary<string, AuthorizationPolicy>(StringComparer.OrdinalIgnoreCase);
 
     public ProveedorDePoliticaDeRequisitos(IOptions<AuthorizationOptions> p_opcionesDeAutorizacion) : base(p_opcionesDeAutorizacion)
     {
@@ -23,12 +26,11 @@ public class ProveedorDePoliticaDeRequisitos : DefaultAuthorizationPolicyProvide
         var policy = await base.GetPolicyAsync(policyName);
         if (policy is null)
         {
-            policy = new AuthorizationPolicyBuilder()
-              .AddRequirements(new RequisitoDeAutorizacion(policyName))
-              .Build();
-            // Caches the built policy in the options so later lookups of the same name find it
-            // through the base provider.
-            opcionesDeAutorizacion.AddPolicy(policyName, policy);
+            // Caches the built policy in a thread-safe dictionary, so concurrent first requests
+            // neither write the shared options nor get different policies for the same name.
+            policy = politicasDeRequisitos.GetOrAdd(policyName, p_nombre => new AuthorizationPolicyBuilder()
+              .AddRequirements(new RequisitoDeAutorizacion(p_nombre))
+              .Build());
         }
         return policy;
     }
