@@ -4,12 +4,10 @@ using System.Reflection;
 using System.Collections.Generic;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Hosting;
-using Microsoft.AspNetCore.StaticFiles;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.FileProviders;
 
 using Dalrazo.Inyecciones;
-using Dalrazo.Inyecciones.Configuraciones;
 using Dalrazo.Api.Modelos;
 using System.Diagnostics;
 

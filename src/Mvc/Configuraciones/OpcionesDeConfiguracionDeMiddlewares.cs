@@ -5,7 +5,6 @@ using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Routing;
 
 using Dalrazo.Inyecciones;
-using Dalrazo.Inyecciones.Configuraciones;
 using Dalrazo.Mvc.Middlewares;
 
 namespace Dalrazo.Mvc.Configuraciones

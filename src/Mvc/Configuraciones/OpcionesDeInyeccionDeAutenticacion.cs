@@ -1,9 +1,7 @@
-using Microsoft.AspNetCore.Authentication;
 using Microsoft.AspNetCore.Authentication.JwtBearer;
 using Microsoft.Extensions.DependencyInjection;
 
 using Dalrazo.Inyecciones;
-using Dalrazo.Inyecciones.Configuraciones;
 using Dalrazo.Autenticacion.Configuraciones;
 
 

@@ -1,15 +1,12 @@
 using System;
 using System.Linq;
 using System.Collections.Generic;
-using System.Security.Claims;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.Extensions.DependencyInjection;
 
 using Dalrazo.Inyecciones;
-using Dalrazo.Inyecciones.Configuraciones;
 using Dalrazo.Mvc.Servicios;
 using Dalrazo.Mvc.Handlers;
-using Dalrazo.Mvc.Atributos;
 
 namespace Dalrazo.Mvc.Configuraciones
 {
