@@ -73,7 +73,7 @@ namespace Dalrazo.Mvc.Configuraciones
                 var allDesiredFilePaths = assemblies.SelectMany(a => GetFilePathsFromAssembly(a))
                     .Distinct();
 
-                RegisterAssembliesStaticFilesFilePaths(env, allDesiredFilePaths.Select(a => (a.Item1, a.Item2)));
+                RegisterAssembliesStaticFilesFilePaths(env, allDesiredFilePaths);
             }
             private IEnumerable<Type> GetAllTypesImplementingInterfaceT<T>(IEnumerable<Type> p_tipos)
             {
@@ -95,17 +95,17 @@ namespace Dalrazo.Mvc.Configuraciones
                 // wrap the composite again and add each embedded provider a second time.
                 env.WebRootFileProvider = new CompositeFileProvider(fileProviders);
             }
-            private IEnumerable<(Assembly a, string)> GetFilePathsFromAssembly(Assembly a)
+            private IEnumerable<(Assembly, string)> GetFilePathsFromAssembly(Assembly a)
             {
                 // Resource names use dots as separators; only names holding ".wwwroot." are static
                 // files. For "Lib.Areas.Admin.wwwroot.css.a.css" the root is cut at the last
                 // ".wwwroot." and the area part starts at ".Areas.".
-                return a.GetManifestResourceNames().Where(rnn => rnn.Contains(".wwwroot."))
-                    .Select(rn => new { rn, hasArea = rn.Contains(".Areas.") })
-                    .Select(e => new { e, root = e.rn.Substring(0, e.rn.LastIndexOf(".wwwroot.") + ".wwwroot.".Length) })
-                    .Select(k => new { k, rootSubPath = (!k.e.hasArea) ? k.root : k.root.Substring(0, k.root.IndexOf(".Areas.")) })
-                    .Select(m => new { m, subPath = !m.k.e.hasArea ? "" : m.k.root.Substring(m.k.root.IndexOf(".Areas.")).Replace('.', '/') })
-                    .Select(c => (a, c.m.k.e.hasArea ? c.subPath.Substring(1, c.subPath.Length - 2) : "wwwroot"))
+                return (from rn in a.GetManifestResourceNames()
+                        where rn.Contains(".wwwroot.")
+                        let hasArea = rn.Contains(".Areas.")
+                        let root = rn.Substring(0, rn.LastIndexOf(".wwwroot.") + ".wwwroot.".Length)
+                        let subPath = !hasArea ? "" : root.Substring(root.IndexOf(".Areas.")).Replace('.', '/')
+                        select (a, hasArea ? subPath.Substring(1, subPath.Length - 2) : "wwwroot"))
                     .Distinct();
             }
 
@@ -122,7 +122,7 @@ namespace Dalrazo.Mvc.Configuraciones
                     foreach (var assembly in AppDomain.CurrentDomain.GetAssemblies()
                                                                     .Where(a => (includeFramework || DebeSerCargado(a.FullName)) && !v_cargados.ContainsKey(a.FullName)))
                     {
-                        var wasValueAdded = v_cargados.TryAdd(assembly.FullName, true);
+                        v_cargados.TryAdd(assembly.FullName, true);
                         Debug.WriteLine(">>>> " + assembly.FullName);
                     }
 
@@ -147,7 +147,7 @@ namespace Dalrazo.Mvc.Configuraciones
                             // own references are loaded. A reference cycle can be followed again
                             // before its name is recorded.
                             LoadReferencedAssemblies(Assembly.Load(assemblyName));
-                            var wasValueAdded = v_cargados.TryAdd(assemblyName.FullName, true);
+                            v_cargados.TryAdd(assemblyName.FullName, true);
                             Debug.WriteLine($"\n>> REFERENCED ASSEMBLY => {assemblyName.FullName}");
                         }
                     }
