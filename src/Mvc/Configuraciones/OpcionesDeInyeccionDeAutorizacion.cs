@@ -34,7 +34,7 @@ namespace Dalrazo.Mvc.Configuraciones
         public void Quita(AutorizacionEstandar p_tipo) 
         { 
             var v_configuracionesAQuitar = configuraciones
-                .Where(c => c is Configuracion && (c as Configuracion).Tipo == p_tipo)
+                .Where(c => c is Configuracion v_configuracion && v_configuracion.Tipo == p_tipo)
                 .ToList();
             foreach (var c in v_configuracionesAQuitar)
             {

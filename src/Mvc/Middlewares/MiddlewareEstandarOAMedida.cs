@@ -158,7 +158,7 @@ public class MiddlewareEstandarOAMedida
                         c.Match(null, null, p.Key, routeValueDictionary, RouteDirection.IncomingRequest))),
                     routeValueDictionary);
             }).Where(e => e.Item2).Select(e => (e.Item1, e.Item3)).OrderBy(c => c.Item1.Order).FirstOrDefault();
-        return ((Endpoint)v_resultado.Item1, v_resultado.Item2);
+        return (v_resultado.Item1, v_resultado.Item2);
 
     }
 }
