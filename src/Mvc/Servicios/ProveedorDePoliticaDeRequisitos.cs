@@ -9,12 +9,10 @@ namespace Dalrazo.Mvc.Servicios;
 
 public class ProveedorDePoliticaDeRequisitos : DefaultAuthorizationPolicyProvider
 {
-    private readonly AuthorizationOptions opcionesDeAutorizacion;
     private readonly ConcurrentDictionary<string, AuthorizationPolicy> politicasDeRequisitos = new ConcurrentDictionary<string, AuthorizationPolicy>(StringComparer.OrdinalIgnoreCase);
 
     public ProveedorDePoliticaDeRequisitos(IOptions<AuthorizationOptions> p_opcionesDeAutorizacion) : base(p_opcionesDeAutorizacion)
     {
-        opcionesDeAutorizacion = p_opcionesDeAutorizacion.Value;
     }
 
     /// <summary>
