@@ -17,19 +17,19 @@ public class FiltroMaximoElementos : IActionFilter
     /// </summary>
     public void OnActionExecuting(ActionExecutingContext context)
     {
-        var v_opciosDelFiltro = context
+        var v_opcionesDelFiltro = context
                 .HttpContext
                 .RequestServices
                 .GetRequiredService<IOptions<OpcionesFiltroMaximoElementos>>()
                 .Value;
-        var v_maximoElementoPermitido = v_opciosDelFiltro.Cantidad;
-        var v_actionConParametrosLimitados = (context.ActionDescriptor as ControllerActionDescriptor)?
+        var v_maximoElementoPermitido = v_opcionesDelFiltro.Cantidad;
+        var v_parametrosLimitados = (context.ActionDescriptor as ControllerActionDescriptor)?
             .MethodInfo.GetParameters()
             .Where(p => p.GetCustomAttributes()
                 .Any(a => a is ElementosLimitadosAttribute)
             );
-        if (v_actionConParametrosLimitados is null || !v_actionConParametrosLimitados.Any()) return;
-        foreach (var parametro in v_actionConParametrosLimitados)
+        if (v_parametrosLimitados is null || !v_parametrosLimitados.Any()) return;
+        foreach (var parametro in v_parametrosLimitados)
         {
             if (context.ActionArguments.ContainsKey(parametro.Name))
             {
